@@ -99,7 +99,7 @@ namespace Topple {
 		/// Maps a name to a plugin sound id. "hit" plays the broken sound. An unmatched name passes
 		/// -1 to the plugin. When sound is off the call is still made, with volume 0.
 		/// </summary>
-		public void playOnce(string name, float volume){
+		public void playOnce(string name, float volume = 1f){
 			int soundId = -1;
 			AudioClip clip = null;
 
@@ -136,7 +136,7 @@ namespace Topple {
 		/// Only "up" has a clip here. Calls made while dedicatedAS is already playing are ignored
 		/// rather than restarting it.
 		/// </summary>
-		public void play(string name, float volume){
+		public void play(string name, float volume = 1f){
 			AudioClip clip = null;
 
 			if (name.Equals ("up")) {
