@@ -84,7 +84,8 @@ namespace UnityEngine {
 		}
 	}
 
-	// Stops playing when its clip has run its length (in game time), unless it loops.
+	// Stops playing when its clip has run its length (in game time), unless it loops. Nothing is heard:
+	// playing a clip is printed.
 	public class AudioSource : Component {
 		public AudioClip clip;
 		public bool loop;
@@ -92,7 +93,10 @@ namespace UnityEngine {
 		double startedAt = double.NaN;
 
 		public bool isPlaying => clip is not null && !double.IsNaN(startedAt) && (loop || PlayerLoop.now - startedAt < clip.length);
-		public void Play() => startedAt = PlayerLoop.now;
+		public void Play() {
+			startedAt = PlayerLoop.now;
+			if (clip is not null) Console.WriteLine("audio: " + clip.name + " plays");
+		}
 		public void Stop() => startedAt = double.NaN;
 	}
 

@@ -83,6 +83,7 @@ namespace Topple
 
         // between levels, display a rewarded or interstitial video if the round lasted over 30 s
         public void showBetweenLevelAd(float roundTime) {
+            this.rewardType = string.Empty;
             if(env.removedAds) {
                 return;
             }

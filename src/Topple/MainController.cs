@@ -112,6 +112,11 @@ namespace Topple {
 			});
 
 			stabilizeBtn.onClick.AddListener (delegate {
+				if (isStabilizing) {
+					unStabilize ();
+				} else {
+					stabilize ();
+				}
 			});
 
 			restartBtn.onClick.AddListener (delegate {
@@ -244,6 +249,7 @@ namespace Topple {
 
 		private void startGame() {
 			restart ();
+			bm.generateBackground (10);
 			runningTutorial = showTutorial ();
 			StartCoroutine (runningTutorial);
 			showPanel ("ingame");
