@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using com.tallaza.soundsfx;
 using Topple;
@@ -52,6 +53,23 @@ public abstract class Game {
 			scene.Frame();
 		}
 	}
+
+	protected void Lose() {
+		scene.Touch("right");
+		Until(() => seen.Contains("(endGamePanel)"), 10);
+		scene.Touch("off");
+	}
+
+	// Stops the cannon and clears the air, then tilts the tower by that angle with that much energy.
+	protected void Knock(float degrees, float energy) {
+		scene.sc.stopSpawning();
+		for (int i = 1; i < scene.cannonContainer.childCount; i++) UnityEngine.Object.Destroy(scene.cannonContainer.GetChild(i).gameObject);
+		pivot.localEulerAngles = new Vector3(0, 0, degrees);
+		SetField(scene.mc, "energyAmount", energy);
+		scene.Frame();
+	}
+
+	protected static string[] Children(Transform parent) => Enumerable.Range(0, parent.childCount).Select(i => parent.GetChild(i).name).ToArray();
 
 	protected static T Field<T>(object target, string name) =>
 		(T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);

@@ -10,12 +10,6 @@ using Xunit;
 
 // One short test a job of jobs.md, through the example's scene as a player drives it.
 public class JobTests : Game {
-	void Lose() {
-		scene.Touch("right");
-		Until(() => seen.Contains("(endGamePanel)"), 10);
-		scene.Touch("off");
-	}
-
 	[Fact]
 	public void J1_LaunchShowsTheStartPanel() {
 		Assert.Contains("highScoreLabel: High Score: 0", seen);
@@ -69,8 +63,6 @@ public class JobTests : Game {
 		Assert.Contains("[stabilizeBtn]", seen);
 		Assert.Contains("energyDrop", Children(scene.dropContainer).Skip(2));
 	}
-
-	static string[] Children(Transform parent) => Enumerable.Range(0, parent.childCount).Select(i => parent.GetChild(i).name).ToArray();
 
 	[Fact]
 	public void J5_AHitKnocksTheTowerAndScores() {
@@ -132,11 +124,7 @@ public class JobTests : Game {
 	public void J8_StabilizeRightsTheTowerWithEnergy() {
 		Play();
 		KeepUpright(14);
-		scene.sc.stopSpawning();
-		for (int i = 1; i < scene.cannonContainer.childCount; i++) UnityEngine.Object.Destroy(scene.cannonContainer.GetChild(i).gameObject);
-		pivot.localEulerAngles = new Vector3(0, 0, -40);
-		SetField(scene.mc, "energyAmount", 100f);
-		scene.Frame();
+		Knock(-40, 100);
 		Tap("stabilizeBtn");
 		Assert.True(Field<AudioSource>(sm, "dedicatedAS").isPlaying);
 		Until(() => Math.Abs(angle) < 0.01f, 2);
