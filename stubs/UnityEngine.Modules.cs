@@ -36,7 +36,7 @@ namespace UnityEngine {
 	public class Renderer : Component {
 		public Material material = new Material();
 
-		internal override Component Copy() {
+		internal override Object Copy() {
 			var copy = (Renderer)base.Copy();
 			copy.material = new Material(material);
 			return copy;

@@ -26,7 +26,7 @@ namespace UnityEngine {
 		public override bool Equals(object other) => ReferenceEquals(this, other);
 		public override int GetHashCode() => id;
 
-		internal Object Copy() {
+		internal virtual Object Copy() {
 			Object copy = (Object)MemberwiseClone();
 			copy.id = ++lastId;
 			return copy;
@@ -96,7 +96,7 @@ namespace UnityEngine {
 			var copy = new GameObject(name) { tag = tag, active = active };
 			copy.components.Clear();
 			copies[this] = copy;
-			foreach (Component c in components) copies[c] = copy.Attach(c.Copy());
+			foreach (Component c in components) copies[c] = copy.Attach((Component)c.Copy());
 			foreach (Transform child in transform.children.ToArray())
 				child.gameObject.Clone(copies).transform.parent = copy.transform;
 			return copy;
@@ -124,8 +124,6 @@ namespace UnityEngine {
 		public bool CompareTag(string tag) => gameObject.CompareTag(tag);
 		public T GetComponent<T>() => gameObject.GetComponent<T>();
 		public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
-
-		internal new virtual Component Copy() => (Component)base.Copy();
 	}
 
 	public class Transform : Component {
@@ -163,7 +161,7 @@ namespace UnityEngine {
 
 		static float Wrap(float angle) => (angle % 360f + 360f) % 360f;
 
-		internal override Component Copy() {
+		internal override Object Copy() {
 			var copy = (Transform)base.Copy();
 			copy.children = new List<Transform>();
 			copy.parentTransform = null;
@@ -213,7 +211,7 @@ namespace UnityEngine {
 				}
 		}
 
-		internal override Component Copy() {
+		internal override Object Copy() {
 			var copy = (MonoBehaviour)base.Copy();
 			copy.started = false;
 			copy.coroutines = new List<(IEnumerator, double)>();
