@@ -2,7 +2,6 @@
 // engine stand-in of stubs/, runs frames and passes on taps, touches and tilts. Missing art is a blank
 // placeholder. The tests build their scenes here too.
 using System;
-using System.Collections.Generic;
 using System.Reflection;
 using System.Text;
 using Topple;
