@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using GoogleMobileAds.Api;
@@ -16,10 +17,28 @@ public class RuleTests : Game {
 	}
 
 	[Fact]
-	public void SpawnWeightsShiftAndTheDelayRampsDownOnHard() {
+	public void SpawnWeightsShiftTheDelayRampsDownAndBothSidesFireTwoTypesOnHard() {
 		PlayLocked("hardBtn", 10000);
 		Assert.Equal(48, Field<int>(scene.sc, "spawnDelay"));
-		for (int seconds = 0; Field<int>(scene.sc, "spawnCount") < 101 && seconds < 300; seconds++) KeepUpright(1);
+		// A ball from the other side 0.4 s after a first one is its pair, of another type (colour).
+		var firsts = new Dictionary<int, (float time, Color color, bool left)>();
+		int pairs = 0;
+		for (int frames = 0; Field<int>(scene.sc, "spawnCount") < 101 && frames < 15000; frames++) {
+			KeepUpright(PlayerLoop.frameTime);
+			for (int i = 1; i < scene.cannonContainer.childCount; i++) {
+				Transform ball = scene.cannonContainer.GetChild(i);
+				if (firsts.ContainsKey(ball.GetInstanceID())) continue;
+				var spawned = (time: Time.time, color: ball.GetComponent<Renderer>().material.color, left: ball.localPosition.x < 0);
+				var first = firsts.Values.FirstOrDefault(f => Math.Abs(spawned.time - f.time - 0.4f) < 0.03f && spawned.left != f.left);
+				if (first.time > 0) {
+					pairs++;
+					Assert.NotEqual(first.color, spawned.color);
+					spawned.time = 0;
+				}
+				firsts[ball.GetInstanceID()] = spawned;
+			}
+		}
+		Assert.True(pairs > 0);
 		Assert.Equal(16, Field<int>(scene.sc, "spawnDelay"));
 		float[] weights = Field<float[]>(scene.sc, "spawnPercentages");
 		Assert.Equal(1f, weights.Sum(), 4);
