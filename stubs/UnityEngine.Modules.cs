@@ -161,7 +161,7 @@ namespace UnityEngine {
 		public int pixelWidth = 1920;
 
 		// The camera of the object tagged "MainCamera".
-		public static Camera main => PlayerLoop.objects.Find(o => !o.destroyed && o.CompareTag("MainCamera") && o.activeInHierarchy)?.GetComponent<Camera>();
+		public static Camera main => PlayerLoop.objects.Find(o => o.CompareTag("MainCamera") && o.activeInHierarchy)?.GetComponent<Camera>();
 	}
 
 	public class Canvas : Behaviour {

@@ -83,7 +83,7 @@ namespace UnityEngine {
 			return found;
 		}
 
-		public static GameObject Find(string name) => PlayerLoop.objects.Find(o => !o.destroyed && o.name == name && o.activeInHierarchy);
+		public static GameObject Find(string name) => PlayerLoop.objects.Find(o => o.name == name && o.activeInHierarchy);
 
 		Component Attach(Component c) {
 			c.gameObject = this;
@@ -272,13 +272,14 @@ namespace UnityEngine {
 			Each(live, b => Send(b, "LateUpdate"));
 			foreach (var d in destroys.ToArray())
 				if (IsDue(d.at) && destroys.Remove(d)) d.target.DestroyNow();
+			// Objects are destroyed only here, so the lists hold none during a frame.
 			objects.RemoveAll(o => o.destroyed);
 			behaviours.RemoveAll(b => b.isDestroyed);
 		}
 
 		internal static bool IsDue(double at) => at <= now + 1e-6;
 
-		static bool Runs(MonoBehaviour b) => !b.isDestroyed && b.gameObject.activeInHierarchy;
+		static bool Runs(MonoBehaviour b) => b.gameObject.activeInHierarchy;
 
 		static void Each(MonoBehaviour[] live, Action<MonoBehaviour> call) {
 			foreach (MonoBehaviour b in live)
@@ -300,8 +301,8 @@ namespace UnityEngine {
 		// and scale) each get OnTriggerEnter once.
 		static void PhysicsStep(float dt) {
 			var colliders = new List<Collider>();
-			foreach (GameObject o in objects.ToArray()) {
-				if (o.destroyed || !o.activeInHierarchy) continue;
+			foreach (GameObject o in objects) {
+				if (!o.activeInHierarchy) continue;
 				Rigidbody body = o.GetComponent<Rigidbody>();
 				if (body is not null) {
 					if (body.useGravity) body.velocity += new Vector3(0, -9.81f * dt, 0);
@@ -331,7 +332,6 @@ namespace UnityEngine {
 		}
 
 		static void Trigger(Collider self, Collider other) {
-			if (self.isDestroyed) return;
 			foreach (Component c in self.gameObject.components.ToArray())
 				if (c is MonoBehaviour b) Send(b, "OnTriggerEnter", other);
 		}
