@@ -69,6 +69,19 @@ public abstract class Game {
 		scene.Frame();
 	}
 
+	// What the program prints while it does that.
+	protected static string Printed(Action action) {
+		var output = new StringWriter();
+		TextWriter standard = Console.Out;
+		Console.SetOut(output);
+		try {
+			action();
+		} finally {
+			Console.SetOut(standard);
+		}
+		return output.ToString();
+	}
+
 	protected static string[] Children(Transform parent) => Enumerable.Range(0, parent.childCount).Select(i => parent.GetChild(i).name).ToArray();
 
 	protected static T Field<T>(object target, string name) =>

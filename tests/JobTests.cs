@@ -274,18 +274,13 @@ public class JobTests : Game {
 
 	[Fact]
 	public void J16_LegalLinksAreOpened() {
-		var output = new StringWriter();
-		TextWriter standard = Console.Out;
-		Console.SetOut(output);
-		try {
+		string output = Printed(() => {
 			Tap("settingsBtn");
 			Tap("PPBtn");
 			Tap("TCBtn");
-		} finally {
-			Console.SetOut(standard);
-		}
-		Assert.Contains("open URL: https://legal.example/privacy-policy", output.ToString());
-		Assert.Contains("open URL: https://legal.example/terms-and-conditions", output.ToString());
+		});
+		Assert.Contains("open URL: https://legal.example/privacy-policy", output);
+		Assert.Contains("open URL: https://legal.example/terms-and-conditions", output);
 	}
 
 	[Fact]

@@ -114,15 +114,7 @@ public class RuleTests : Game {
 		File.Delete(file);
 		if (content == "foreign") File.WriteAllText(file, "a file of another program");
 		else if (content != null) File.WriteAllBytes(file, SecurityManager.Encrypt(content));
-		var output = new StringWriter();
-		TextWriter standard = Console.Out;
-		Console.SetOut(output);
-		try {
-			Relaunch();
-		} finally {
-			Console.SetOut(standard);
-		}
-		Assert.Contains(report, output.ToString());
+		Assert.Contains(report, Printed(() => Relaunch()));
 		Assert.Equal(0, env.gold);
 		Assert.True(env.isMediumLocked);
 		Assert.Equal(3, env.controlType);
