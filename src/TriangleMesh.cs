@@ -15,9 +15,9 @@ public class TriangleMesh : MonoBehaviour {
 		};
 
 		Vector2[] newUV = {
-			new Vector2 (0, 1),
-			new Vector2 (0, 1),
-			new Vector2 (1, 1)
+			new Vector2 (0.5f, 1),
+			new Vector2 (0, 0),
+			new Vector2 (1, 0)
 		};
 
 		// The 0,2,1 order is clockwise when seen from -Z, so the face shows toward a camera

@@ -51,7 +51,10 @@ public class JobTests : Game {
 		Assert.Contains("(inGamePanel)", seen);
 		Assert.Contains("(tutorialTouchPanel)", seen);
 		Assert.Equal(11, scene.background.transform.childCount);
-		Assert.Equal("Triangle", scene.background.transform.GetChild(10).GetComponent<MeshFilter>().mesh.name);
+		Mesh triangle = scene.background.transform.GetChild(10).GetComponent<MeshFilter>().mesh;
+		Assert.Equal("Triangle", triangle.name);
+		// The texture covers the triangle: each corner takes the texture's point under it.
+		Assert.Equal(triangle.vertices.Select(v => new Vector2(v.x + 0.5f, v.y + 0.5f)), triangle.uv);
 		Until(() => balls > 0, 5);
 		Until(() => played("sound: spawn at volume 0.4"), 2);
 		Until(() => Children(scene.script.GetComponent<ParticleManager>().particleSystems).Contains("trailParticle"), 2);
