@@ -263,6 +263,8 @@ namespace Topple {
 			score = realScore;
 
 			pivot = tower.transform.GetChild (0).gameObject;
+			nukeBtn.gameObject.SetActive (true);
+			stabilizeBtn.gameObject.SetActive (true);
 			sc.revive ();
 			pm.restart ();
 			// restore tower to original position
