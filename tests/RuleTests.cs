@@ -143,6 +143,7 @@ public class RuleTests : Game {
 		KeepUpright(126);
 		Tap("pauseGameBtn");
 		Tap("exitGameBtn");
+		Until(() => balls == 0, 10);
 		InterstitialAd interstitial = Field<InterstitialAd>(am, "interstitialAd");
 		MobileAds.connected = false;
 		interstitial.Show();

@@ -67,7 +67,6 @@ namespace Topple {
 			edgeX = 11.5f / deltaAspect;
 
 			tickCount = 0;
-			spawnCountDown = spawnDelay;
 			difficulty = diff;
 			// Only 0, 1 and 2 set tuning. Any other value keeps the previous fields.
 			if (diff == 0) {
@@ -112,6 +111,7 @@ namespace Topple {
 
 			spawnCount = 0;
 			spawnDelay = maxSpawnDelay;
+			spawnCountDown = spawnDelay;
 		}
 
 		public void restart(int diff){
