@@ -10,7 +10,7 @@ namespace Topple {
 		
 		private static byte[] randomIV() {
 			byte[] iv = new byte[ivSize];
-			RandomNumberGenerator rng = RandomNumberGenerator.Create();
+			using RandomNumberGenerator rng = RandomNumberGenerator.Create();
 			rng.GetNonZeroBytes(iv);
 			return iv;
 		}
@@ -34,16 +34,16 @@ namespace Topple {
 		}
 
 		public static byte[] Encrypt(string data) {
-			AesManaged aes128 = new AesManaged();
+			using AesManaged aes128 = new AesManaged();
 			aes128.Key = keyArr;
 			aes128.Mode = CipherMode.CBC;
 			aes128.Padding = PaddingMode.PKCS7;
 			aes128.IV = randomIV();
 			byte[] rawData = Encoding.UTF8.GetBytes(data);
-			HashAlgorithm sha256 = SHA256.Create();
+			using HashAlgorithm sha256 = SHA256.Create();
 			byte[] hash = sha256.ComputeHash(rawData);
 			byte[] hashData = concatArr(hash, rawData);
-			ICryptoTransform encryptor = aes128.CreateEncryptor();
+			using ICryptoTransform encryptor = aes128.CreateEncryptor();
 			byte[] encrypted = encryptor.TransformFinalBlock(hashData, 0, hashData.Length);
 			byte[] iv_encrypted = concatArr(aes128.IV, encrypted);
 			return iv_encrypted;
@@ -54,18 +54,18 @@ namespace Topple {
 			byte[] encrypted = new byte[data.Length - ivSize];
 			Array.Copy(data, 0, iv, 0, ivSize);
 			Array.Copy(data, ivSize, encrypted, 0, data.Length - ivSize);
-			AesManaged aes128 = new AesManaged();
+			using AesManaged aes128 = new AesManaged();
 			aes128.Key = keyArr;
 			aes128.Mode = CipherMode.CBC;
 			aes128.Padding = PaddingMode.PKCS7;
 			aes128.IV = iv;
-			ICryptoTransform decryptor = aes128.CreateDecryptor();
+			using ICryptoTransform decryptor = aes128.CreateDecryptor();
 			byte[] rawData = decryptor.TransformFinalBlock(encrypted, 0, encrypted.Length);
 			byte[] hash = new byte[hashLength];
 			byte[] rest = new byte[rawData.Length - hashLength];
 			Array.Copy(rawData, 0, hash, 0, hashLength);
 			Array.Copy(rawData, hashLength, rest, 0, rest.Length);
-			HashAlgorithm sha256 = SHA256.Create();
+			using HashAlgorithm sha256 = SHA256.Create();
 			byte[] restHash = sha256.ComputeHash(rest);
 			if (!arrEqual(hash, restHash))
 				throw new Exception("Decrypt hash mismatch");
