@@ -32,8 +32,6 @@ namespace UnityEngine {
 			return copy;
 		}
 
-		public static Object Instantiate(Object original) => Instantiate<Object>(original);
-
 		// Copies the whole GameObject and returns the copy's counterpart of what was passed.
 		public static T Instantiate<T>(T original) where T : Object {
 			GameObject source = original as GameObject ?? ((Component)(Object)original).gameObject;

@@ -279,7 +279,7 @@ namespace Topple {
 		}
 
 		public void showPopup (string msg) {
-			Text t = Instantiate(messageLabel) as Text;
+			Text t = Instantiate(messageLabel);
 			t.gameObject.SetActive (true);
 			t.text = msg;
 			t.gameObject.transform.parent = canvas.transform;

@@ -315,7 +315,7 @@ namespace Topple {
 			}
 			int sign = isLeft ? -1 : 1;
 
-			GameObject newball = Instantiate (cannonBall) as GameObject;
+			GameObject newball = Instantiate (cannonBall);
 			newball.gameObject.SetActive (true);
 			newball.transform.localPosition = new Vector3 (sign * edgeX, height, 0);
 			newball.transform.Rotate (new Vector3 (0, -sign * 90, 0));
@@ -344,9 +344,9 @@ namespace Topple {
 		public void spawnDrop(string type){
 			GameObject drop = null;
 			if (type.Equals ("nuke")) {
-				drop = Instantiate (nukeDrop) as GameObject;
+				drop = Instantiate (nukeDrop);
 			} else if (type.Equals ("energy")) {
-				drop = Instantiate (energyDrop) as GameObject;
+				drop = Instantiate (energyDrop);
 			}
 
 			if (drop != null) {
