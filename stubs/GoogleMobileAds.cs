@@ -40,8 +40,6 @@ namespace GoogleMobileAds.Api {
 	}
 
 	public class Reward : EventArgs {
-		public string Type;
-		public double Amount;
 	}
 
 	public class CustomNativeEventArgs : EventArgs {
@@ -104,7 +102,7 @@ namespace GoogleMobileAds.Api {
 			if (!loaded) return;
 			loaded = false;
 			MobileAds.Show("rewarded video");
-			OnAdRewarded?.Invoke(this, new Reward { Type = "reward", Amount = 1 });
+			OnAdRewarded?.Invoke(this, new Reward());
 			OnAdClosed?.Invoke(this, EventArgs.Empty);
 		}
 	}

@@ -155,8 +155,6 @@ namespace Topple
         }
 
         public void HandleRewardedVideoRewarded(object sender, Reward args) {
-            string type = args.Type;
-            double amount = args.Amount;
             if(this.rewardType.Equals("revive")) {
                 mc.revive();
             }
