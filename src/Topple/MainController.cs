@@ -429,8 +429,8 @@ namespace Topple {
 			showPanel ("ingame");
 		}
 
-		public void addScore(float sc) {
-			realScore += sc * scoreMult [difficulty];
+		public void addScore(float points) {
+			realScore += points * scoreMult [difficulty];
 			scoreStep = (realScore - score) / numTicksToAnimateScore;
 		}
 		
